@@ -69,6 +69,14 @@ public class LauncherFormTests{
       Button(f,2).PerformClick();
     }finally{other.Stop();}
   }
+  [Fact] public void WithoutNodeOrOnceTheServerEndsTheGuidanceShows(){
+    string data=Temp(),script=Path.Combine(data,"ends.js"),path=Environment.GetEnvironmentVariable("PATH");File.WriteAllText(script,"console.log('bye')");
+    LauncherForm f=Open(data,script);
+    Assert.True(Until(()=>Status(f).Text==StartupDiagnostic.Message(null,Port)));Assert.False(Button(f,0).Enabled);Button(f,2).PerformClick();
+    Environment.SetEnvironmentVariable("PATH",data);
+    try{f=Open(data,script);Assert.Equal(StartupDiagnostic.Message("ENOENT",Port),Status(f).Text);Button(f,2).PerformClick();}
+    finally{Environment.SetEnvironmentVariable("PATH",path);}
+  }
   [Fact] public void WithoutAppdataNoServerStarts(){
     LauncherForm f=Open("",Stub);
     Assert.False(Until(()=>Accepts(),1500));Assert.Equal(StartupDiagnostic.Message("APPDATA_UNAVAILABLE",Port),Status(f).Text);Assert.False(Button(f,0).Enabled);
