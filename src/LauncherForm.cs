@@ -14,7 +14,7 @@ namespace TordaRel {
 public class LauncherForm:Form{
   const int Port=4780;const string Title="El Mivovik VELMERIX";
   readonly Label status=new Label{ForeColor=Color.FromArgb(190,214,219),BackColor=LauncherCard.Fill,Bounds=new Rectangle(24,64,392,100)};
-  readonly ModernButton open=new ModernButton{Primary=true,Text="Ouvrir la clinique",Enabled=false,Bounds=new Rectangle(24,184,180,44)},lang=new ModernButton{Dark=true,Bounds=new Rectangle(214,184,100,44)},quit=new ModernButton{Text="Quitter",Bounds=new Rectangle(324,184,92,44)};
+  readonly ModernButton open=new ModernButton{Primary=true,Text="Ouvrir la clinique",Bounds=new Rectangle(24,184,180,44)},lang=new ModernButton{Dark=true,Bounds=new Rectangle(214,184,100,44)},quit=new ModernButton{Text="Quitter",Bounds=new Rectangle(324,184,92,44)};
   readonly NotifyIcon icon=new NotifyIcon{Icon=SystemIcons.Application,Text=Title,Visible=true};
   readonly Timer poll=new Timer{Interval=500};
   Process server;string log,code;bool arabic,ready,ended;volatile bool quitting;
