@@ -58,7 +58,7 @@ public static class StartupDiagnostic {
     if(c.Length==0 || c.Length>64) return "STARTUP_FAILED";
     // Only ASCII capitals and underscore pass. A lowercase letter, a digit or a trailing carriage
     // return also yields STARTUP_FAILED.
-    foreach(char z in c) if(!((z>='A'&&z<='Z')||z=='_')) return "STARTUP_FAILED";
+    foreach(char ch in c) if(!((ch>='A'&&ch<='Z')||ch=='_')) return "STARTUP_FAILED";
     return c;
   }
 }
