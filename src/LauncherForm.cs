@@ -47,7 +47,7 @@ public class LauncherForm:Form{
     server.BeginOutputReadLine();server.BeginErrorReadLine();poll.Start();
   }
   void OnOutput(object s,DataReceivedEventArgs e){if(e.Data!=null&&!quitting)BeginInvoke((Action)(()=>{File.AppendAllText(log,e.Data+Environment.NewLine);if(code==null&&(code=StartupDiagnostic.Parse(e.Data))!=null)ShowStatus();}));}
-  static bool Accepts(){try{using(TcpClient c=new TcpClient()){c.Connect("localhost",Port);return true;}}catch(SocketException){return false;}}
+  internal static bool Accepts(){try{using(TcpClient c=new TcpClient()){c.Connect("localhost",Port);return true;}}catch(SocketException){return false;}}
   /// <summary>A code seen wins over ready; the clinic can be opened only while it is ready.</summary>
   void ShowStatus(){
     open.Enabled=ready&&code==null;lang.Text=arabic?"Français":"العربية";status.RightToLeft=arabic?RightToLeft.Yes:RightToLeft.No;

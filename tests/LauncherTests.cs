@@ -40,7 +40,6 @@ public class LauncherFormTests{
   static Label Status(Form f)=>(Label)f.Controls[0].Controls[1];
   static ModernButton Button(Form f,int i)=>(ModernButton)f.Controls[0].Controls[2+i];
   static bool Until(Func<bool> done,int ms=10000){for(DateTime end=DateTime.Now.AddMilliseconds(ms);DateTime.Now<end;Thread.Sleep(20)){Application.DoEvents();if(done())return true;}return done();}
-  static bool Accepts(){try{using(TcpClient c=new TcpClient()){c.Connect("localhost",Port);return true;}}catch(SocketException){return false;}}
   static string Temp(){string d=Path.Combine(Path.GetTempPath(),Guid.NewGuid().ToString("N"));Directory.CreateDirectory(d);return d;}
   [Fact] public void ClosedByTheUserTheWindowHidesAndTheLauncherGoesOn(){
     LauncherForm f=Open("",null);f.Close();Application.DoEvents();
@@ -55,7 +54,7 @@ public class LauncherFormTests{
     Environment.SetEnvironmentVariable("PATH",data+":"+path);
     try{Button(f,0).PerformClick();Assert.True(Until(()=>File.Exists(browser+".log")&&File.ReadAllText(browser+".log")=="http://localhost:"+Port+"/\n"));}
     finally{Environment.SetEnvironmentVariable("PATH",path);}
-    Button(f,2).PerformClick();Assert.True(Until(()=>!Accepts()));
+    Button(f,2).PerformClick();Assert.True(Until(()=>!LauncherForm.Accepts()));
   }
   [Fact] public void WithThePortTakenTheGuidanceShowsInBothLanguages(){
     TcpListener other=new TcpListener(IPAddress.Loopback,Port);other.Start();
@@ -78,7 +77,7 @@ public class LauncherFormTests{
   }
   [Fact] public void WithoutAppdataNoServerStarts(){
     LauncherForm f=Open("",Stub);
-    Assert.False(Until(()=>Accepts(),1500));Assert.Equal(StartupDiagnostic.Message("APPDATA_UNAVAILABLE",Port),Status(f).Text);Assert.False(Button(f,0).Enabled);
+    Assert.False(Until(LauncherForm.Accepts,1500));Assert.Equal(StartupDiagnostic.Message("APPDATA_UNAVAILABLE",Port),Status(f).Text);Assert.False(Button(f,0).Enabled);
     Button(f,2).PerformClick();
   }
 }
